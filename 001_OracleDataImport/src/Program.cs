@@ -58,7 +58,10 @@ namespace OracleDataImport
                         // The session is recorded before the main window opens, and only after
                         // Login.xml has been made writable.
                         rwSetupLogIn.WriteSetupToXML_Session(Application.StartupPath + "\\Login.xml");
-                        Application.Run(new frmMain());
+                        if (rwSetup.dbConnector.IsCodeVerified == "True")
+                            Application.Run(new frmMain());
+                        else
+                            Application.Run(new VerifyKey());
                     }
             }
             catch (Exception ex)
