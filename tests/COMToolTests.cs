@@ -94,7 +94,7 @@ namespace OracleDataImport.Tests
             Assert.Equal("HCNetSDK", File.ReadAllText(Path.Combine(windir, "SysWOW64", "HCNetSDK.dll")));
             string[] registered = Registered();
             Array.Sort(registered, StringComparer.Ordinal);
-            Assert.Equal(new[] { Path.Combine(windir, "SysWOW64", "zkemkeeper.dll"), Path.Combine(windir, "System32", "zkemkeeper.dll") }, registered);
+            Assert.Equal(new[] { Path.Combine(windir, "SysWOW64", "HCNetSDK.dll"), Path.Combine(windir, "SysWOW64", "zkemkeeper.dll"), Path.Combine(windir, "System32", "zkemkeeper.dll") }, registered);
         }
 
         [Fact]

@@ -107,7 +107,7 @@ namespace COMRegister
             // regsvr32 results are not checked, and failures show no message here.
             ExecuteCommand(@"regsvr32  %windir%\System32\zkemkeeper.dll");
             ExecuteCommand(@"regsvr32  %windir%\SysWOW64\zkemkeeper.dll");
-            ExecuteCommand(@"regsvr32  %windir%\System32\HCNetSDK.dll");
+            ExecuteCommand(@"regsvr32  %windir%\SysWOW64\HCNetSDK.dll");
             Console.WriteLine("resources registered in SysWow64");
         }
 
@@ -124,14 +124,20 @@ namespace COMRegister
             {
                 foreach (string dll in dllNames)
                 {
-                    // A file already in the target folder is left as it is, so rerunning the tool
-                    // never replaces an existing copy. Copy is called without overwrite, so a file
-                    // appearing between the check and the copy throws.
-                    if (!System.IO.File.Exists(sysWow + dll))
+                    try
                     {
-                        // Any failing copy ends the whole loop through the catch below, so the
-                        // files after it in the list are not copied for this bitness.
-                        System.IO.File.Copy(installationDirectory + dll32 + dll, sysWow + dll);
+                        // A file already in the target folder is left as it is, so rerunning the tool
+                        // never replaces an existing copy. Copy is called without overwrite, so a file
+                        // appearing between the check and the copy throws.
+                        if (!System.IO.File.Exists(sysWow + dll))
+                        {
+                            // A failing copy is reported and the loop goes on with the next file.
+                            System.IO.File.Copy(installationDirectory + dll32 + dll, sysWow + dll);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message.ToString());
                     }
                 }
                 foreach (string dll in dllHVNames)
@@ -149,19 +155,19 @@ namespace COMRegister
         }
         private static void Copy64()
         {
-            try
+            foreach (string dll in dllNames)
             {
-                foreach (string dll in dllNames)
+                try
                 {
                     if (!System.IO.File.Exists(system32 + dll))
                     {
                         System.IO.File.Copy(installationDirectory + dll64 + dll, system32 + dll);
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message.ToString());
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message.ToString());
+                }
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace COMUnregister
@@ -20,6 +22,8 @@ namespace COMUnregister
 
         static string[] dllNames = { "zkemkeeper.dll", "commpro.dll", "comms.dll", "plcommpro.dll", "plcomms.dll", "plrscagent.dll", "plrscomm.dll", "pltcpcomm.dll", "rscagent.dll", "rscomm.dll", "tcpcomm.dll", "usbcomm.dll","zkemsdk.dll" };
         static string[] dllHVNames = { "HCNetSDK.dll" };
+        // Libraries whose unregistration failed; they are not deleted.
+        static ConcurrentBag<string> stillRegistered = new ConcurrentBag<string>();
 
         static void Main(string[] args)
         {
@@ -47,7 +51,7 @@ namespace COMUnregister
 
             System.Console.WriteLine("File copied to respective location\nRegistering resources....");
         }
-        static void ExecuteCommand(string command)
+        static int ExecuteCommand(string command)
         {
             int ExitCode;
             ProcessStartInfo ProcessInfo;
@@ -62,8 +66,7 @@ namespace COMUnregister
 
             process = Process.Start(ProcessInfo);
             // The process is waited on before its redirected streams are read, so a child that
-            // fills an output pipe buffer can stall it; output and exit code are read but not
-            // used.
+            // fills an output pipe buffer can stall it; the output is read but not used.
             process.WaitForExit();
 
             // *** Read the streams ***
@@ -73,15 +76,19 @@ namespace COMUnregister
             ExitCode = process.ExitCode;
 
             process.Close();
+            return ExitCode;
         }
         static void UnRegister32()
         {
             // Only zkemkeeper.dll is unregistered here; the other listed libraries are deleted
             // without a regsvr32 call.
-            ExecuteCommand(@"regsvr32 -u %windir%\SysWOW64\zkemkeeper.dll");
+            if (ExecuteCommand(@"regsvr32 -u %windir%\SysWOW64\zkemkeeper.dll") != 0)
+            {
+                stillRegistered.Add(sysWow + "zkemkeeper.dll");
+            }
             System.Console.WriteLine("Unregistered resources in SysWow64");
-            // Deletion starts only after regsvr32 has returned, so the files are not removed while
-            // still registered.
+            // Deletion starts only after regsvr32 has returned, and skips a library it failed to
+            // unregister, so no file is removed while still registered.
             ThreadStart job = new ThreadStart(Delete32);
             Thread thread = new Thread(job);
             thread.Start();
@@ -89,8 +96,14 @@ namespace COMUnregister
         static void UnRegister64()
         {
             ExecuteCommand(@"regsvr32 -u %windir%\System32\zkemkeeper.dll");
-            ExecuteCommand(@"regsvr32 -u %windir%\System32\zkemkeeper.dll");
-            ExecuteCommand(@"regsvr32 -u %windir%\System32\HCNetSDK.dll");
+            if (ExecuteCommand(@"regsvr32 -u %windir%\System32\zkemkeeper.dll") != 0)
+            {
+                stillRegistered.Add(system32 + "zkemkeeper.dll");
+            }
+            if (ExecuteCommand(@"regsvr32 -u %windir%\System32\HCNetSDK.dll") != 0)
+            {
+                stillRegistered.Add(system32 + "HCNetSDK.dll");
+            }
             System.Console.WriteLine("Unregistered resources in System32");
             ThreadStart job = new ThreadStart(Delete64);
             Thread thread = new Thread(job);
@@ -100,42 +113,38 @@ namespace COMUnregister
         //delete the dll
         static void Delete32()
         {
-            try
+            foreach (string fileToDelete in dllNames)
             {
-                foreach (string fileToDelete in dllNames)
+                try
                 {
                     // The existence check skips names already absent; a file that is locked or
-                    // denied stops the loop at that name, leaving the rest in place.
-                    if (System.IO.File.Exists(sysWow + fileToDelete))
+                    // denied is reported and the loop goes on with the next name.
+                    if (System.IO.File.Exists(sysWow + fileToDelete) && !stillRegistered.Contains(sysWow + fileToDelete))
                     {
                         System.IO.File.Delete(sysWow + fileToDelete);
                     }
                 }
-            }
-           
-            catch (Exception ex)
-            {
-                System.Console.WriteLine(ex.Message.ToString());
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine(ex.Message.ToString());
+                }
             }
         }
         static void Delete64()
         {
-            try
+            foreach (string fileToDelete in dllNames.Concat(dllHVNames))
             {
-                // Only dllNames is walked, so HCNetSDK.dll is unregistered but never deleted.
-                foreach (string fileToDelete in dllNames)
+                try
                 {
-                    if (System.IO.File.Exists(system32 + fileToDelete))
+                    if (System.IO.File.Exists(system32 + fileToDelete) && !stillRegistered.Contains(system32 + fileToDelete))
                     {
                         System.IO.File.Delete(system32 + fileToDelete);
                     }
                 }
-
-            }
-            
-            catch (Exception ex)
-            {
-                System.Console.WriteLine(ex.Message.ToString());
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine(ex.Message.ToString());
+                }
             }
         }
     }
